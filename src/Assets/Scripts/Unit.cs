@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using DarkTonic.MasterAudio;
 
 [RequireComponent(typeof(CharacterController))]
 public class Unit : MonoBehaviour

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 using System.Collections.Generic;
+using DarkTonic.MasterAudio;
 
 public abstract class Upgrade : MonoBehaviour
 {
