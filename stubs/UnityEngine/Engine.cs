@@ -24,7 +24,7 @@ namespace UnityEngine {
 			foreach (Behaviour b in behaviours.ToArray()) {
 				if (b.Live && !b.started) {
 					b.started = true;
-					IEnumerator routine = Invoke(b, "Start", null) as IEnumerator;
+					IEnumerator routine = Invoke(b, "Start", null, false) as IEnumerator;
 					if (routine != null)
 						((MonoBehaviour)b).StartCoroutine(routine);
 				}
@@ -249,10 +249,11 @@ namespace UnityEngine {
 			return true;
 		}
 
-		internal static object Invoke(Object target, string methodName, Object argument) {
+		internal static object Invoke(Object target, string methodName, Object argument, bool required = true) {
 			MethodInfo m = Find(target.GetType(), methodName, !ReferenceEquals(argument, null));
 			if (m == null) {
-				Debug.LogError(target.GetType().Name + " has no method " + methodName);
+				if (required)
+					Debug.LogError(target.GetType().Name + " has no method " + methodName);
 				return null;
 			}
 			return Run(target, m, m.GetParameters().Length == 1 ? new object[] { argument } : null);
