@@ -60,7 +60,7 @@ public static class Host {
 
 	// A click on the Nth active button or toggle of that name; null once done.
 	static string Click(string name, int n) {
-		List<Behaviour> widgets = Object.FindObjectsOfType<Behaviour>().Where(b => (b is Button || b is Toggle) && b.name == name).ToList();
+		List<Behaviour> widgets = Object.FindObjectsOfType<Behaviour>().Where(b => (b is Button || b is Toggle) && (b.name == name || b.name == name + "(Clone)")).ToList();
 		if (widgets.Count < n)
 			return "no button " + name;
 		Button button = widgets[n - 1] as Button;

@@ -83,10 +83,10 @@ public class PlayerHuman : Player {
 
 		OnNewGreatestDistanceTargets += OnNewGreatestDistanceHandler;
 		float kingTargetX = ((int)PlayerData.Instance.greatestDistance / 100) * 100;
-		transform.Translate(Vector3.right * kingTargetX); // align player to Position
+		transform.Translate(Vector3.right * kingTargetX, Space.World); // align player to Position
 		AddSpawnsForPosition(false);
 		foreach (Unit unit in army)
-			unit.transform.Translate(Vector3.right * kingTargetX);
+			unit.transform.Translate(Vector3.right * kingTargetX, Space.World);
 		World.Instance.CreateTiles(transform.position);
 		AddUnitsForPosition();
 

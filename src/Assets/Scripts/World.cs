@@ -56,6 +56,10 @@ public class World : MonoBehaviour {
 		GameObject tile = Instantiate(prefab, new Vector3(index * tileLength, 0, 0), Quaternion.identity) as GameObject;
 		tiles[index] = tile;
 
+		// Units walk off their tile: only the dead are left on it (Health parents them there).
+		foreach (Unit unit in tile.GetComponentsInChildren<Unit>())
+			unit.transform.SetParent(null);
+
 		// A milestone every hundred, on the tile it falls on.
 		float milestoneX = Mathf.Ceil(index * tileLength / milestoneDistance) * milestoneDistance;
 		if (milestonePrefab && milestoneX > 0 && milestoneX < (index + 1) * tileLength) {
