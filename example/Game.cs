@@ -24,7 +24,7 @@ public static partial class Scenes {
 		trigger.isTrigger = true;
 		trigger.center = new Vector3(0, 2, 0);
 		trigger.size = new Vector3(1, 2, 20);
-		player.units.Add(Prefabs.Unit("Knight", "Player", false));
+		player.units.AddRange(new[] { Prefabs.Unit("Knight", "Player", false), Prefabs.Unit("Pikeman", "Player", false) });
 		player.clickLayers = Layer("Ground") | Layer("Coin");
 		player.followSpeed = 2;
 		player.flagPrefab = GameObject.Asset("Flag");

@@ -7,6 +7,11 @@ public class Play : Saved {
 		Host.Start();
 	}
 
+	// From the splash to the Game scene, by the main menu's Play button.
+	protected static string Conquest() {
+		return Run("wait 5.1", "click Play", "wait 0.1");
+	}
+
 	// Runs the commands and returns all they printed.
 	protected static string Run(params string[] commands) {
 		StringWriter output = new StringWriter();
