@@ -14,6 +14,8 @@ public static class Host {
 		Application.levels = new[] { "Splash", "MainMenu", "Game", "Upgrades" };
 		Application.buildScene = Scenes.Build;
 		Time.timeScale = 1;
+		Time.time = 0;
+		UnityEngine.Random.InitState(1);
 		Application.LoadLevel(0);
 		Engine.Frame();
 	}

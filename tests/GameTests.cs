@@ -114,4 +114,49 @@ public class GameTests : Play {
 		Assert.False(coin);
 		Assert.Contains("Coin Collect", Run("show"));
 	}
+
+	[Fact]
+	public void UnitsBattleAndTheDeadDropOntoTheirTile() {
+		Conquest();
+		string screens = "";
+		for (int i = 0; i < 8; i++)
+			screens += Run("wait 5", "key Alpha" + (i % 3 + 1), "show");
+		Unit dead = Unit.units.First(u => u.gameObject.layer == LayerMask.NameToLayer("Dead"));
+		Assert.False(dead.enabled);
+		Assert.Equal("Die", dead.GetComponentInChildren<Animator>().state);
+		Assert.Equal(World.Instance.GetTileAtPosition(dead.transform.position).transform, dead.transform.parent);
+		foreach (string sound in new[] { "Sword", "Bow", "Arrow", "Die" })
+			Assert.Contains(sound, screens);
+		Assert.Matches("Player Knight\\(Clone\\) .* -> (Goblin|Archer)", screens);
+	}
+
+	[Fact]
+	public void ThePlayerAdvancesBehindItsArmyAndTheWorldWithIt() {
+		PlayerData.Instance.greatestDistance = 190;
+		Conquest();
+		Light milestone = Find<Light>(l => l.transform.position.x == 100);
+		Assert.Equal(Color.white, milestone.color);
+		for (int i = 0; i < 6; i++)
+			Run("key Alpha" + (i % 3 + 1), "wait 5");
+		float x = Player.transform.position.x;
+		Assert.InRange(x, 105, 200);
+		Assert.InRange(Camera.main.transform.position.x - x, 5, 6.5f);
+		Assert.Equal(Color.cyan, milestone.color);
+		Assert.NotNull(World.Instance.GetTileAtPosition(new Vector3(x + 60, 0, 0)));
+		Assert.Null(World.Instance.GetTileAtPosition(new Vector3(x - 60, 0, 0)));
+	}
+
+	[Fact]
+	public void TheAiSpawnsItsUnitsInItsLanes() {
+		Conquest();
+		Run("wait 15");
+		Unit enemy = PlayerAI.Instance.army.First();
+		Assert.Equal("Enemy", enemy.tag);
+		Assert.Equal(PlayerAI.Instance, enemy.Player);
+		Assert.Equal(PlayerAI.Instance.resourcesSpent, PlayerAI.Instance.army.Sum(u => u.resourceCost));
+		string screen = Run("key BackQuote", "show");
+		Assert.Contains("gui: RESOURCES: ", screen);
+		Assert.Contains("gui: CHARGE: 0.50/s", screen);
+		Assert.Contains("gui: ARMY: " + PlayerAI.Instance.army.Count, screen);
+	}
 }
