@@ -211,7 +211,7 @@ public static class Prefabs {
 				for (int i = 0; i < 3; i++)
 					Coin(tile, player, new Vector3(4 + 5 * i, 0, 4 - 4 * i));
 			if (kind == 2)
-				Place(tile, "Spawn", "Player", new Vector3(12, 0, 6)).AddComponent<Spawn>().gameObject.AddComponent<Collider>();
+				Place(tile, "Spawn", "Player", new Vector3(12, 0, 6)).AddComponent<Spawn>().gameObject.AddComponent<Collider>().center = Vector3.up;
 			if (kind == 3) {
 				GameObject dummy = Place(tile, "Bowman", "Player", new Vector3(12, 0, 0));
 				dummy.AddComponent<UnitDummy>().unit = Unit("Bowman", "Player", true);
@@ -242,7 +242,7 @@ public static class Prefabs {
 		coin.gameObject.AddComponent<Coin>();
 		Collider collider = coin.gameObject.AddComponent<Collider>();
 		collider.isTrigger = true;
-		collider.center = new Vector3(0, 0.5f, 0);
+		collider.center = Vector3.up;
 		coin.gameObject.AddComponent<Clickable>().onClick.AddPersistentListener(player, "OnTriggerEnter", collider);
 	}
 }
