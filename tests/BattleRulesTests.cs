@@ -119,6 +119,18 @@ public class BattleRulesTests : Play {
 		Assert.Equal(2.5f, Gain(), 1);
 		Player.army.Add(SpawnKnight());
 		Assert.Equal(4.5f, Gain(), 1);
+		ai.armyBoostThreshold = 1;
+		Assert.Contains("gui: BOOST! (", Run("key BackQuote", "wait 4", "show"));
+	}
+
+	[Fact]
+	public void AUnitOutOfFormationWaits() {
+		Unit front = SpawnKnight();
+		Run("wait 1");
+		Unit back = SpawnKnight();
+		Assert.True(Player.UnitMayMove(front));
+		back.transform.position += new Vector3(0, 0, 20);
+		Assert.False(Player.UnitMayMove(front));
 	}
 
 	[Fact]
