@@ -11,6 +11,8 @@ using Object = UnityEngine.Object;
 public static class Host {
 	public static void Start() {
 		LayerMask.layers = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "Dead", "Coin", "Player", "Enemy" };
+		Screen.width = 1280;
+		Screen.height = 720;
 		Application.levels = new[] { "Splash", "MainMenu", "Game", "Upgrades" };
 		Application.buildScene = Scenes.Build;
 		Time.timeScale = 1;
@@ -46,6 +48,8 @@ public static class Host {
 				field.onEndEdit.Invoke();
 				break;
 			case "tap":
+				if (!Camera.main)
+					return "no camera in this scene\n";
 				Input.Click(Camera.main.WorldToScreenPoint(new Vector3(float.Parse(words[1]), 0, float.Parse(words[2]))));
 				break;
 			case "show":
@@ -53,7 +57,7 @@ public static class Host {
 			default:
 				return "commands: wait S, key K, click NAME [N], type NAME TEXT, tap X Z, show, quit\n";
 			}
-		} catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) {
+		} catch (Exception) {
 			return "can't read: " + line + "\n";
 		}
 		Engine.Frame();
