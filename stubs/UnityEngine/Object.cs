@@ -50,7 +50,6 @@ namespace UnityEngine {
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (!transform.parent || transform.parent.gameObject.activeInHierarchy); } }
 		public bool IsAsset { get { return transform.root.gameObject.asset; } }
@@ -189,8 +188,6 @@ namespace UnityEngine {
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 		public Transform root { get { return m_Parent ? m_Parent.root : this; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		public Vector3 position {
 			get { return m_Parent ? m_Parent.position + m_Parent.rotation * m_LocalPosition : m_LocalPosition; }
