@@ -4,8 +4,6 @@ using Xunit;
 
 // The rules the battle rests on, in a conquest just begun.
 public class BattleRulesTests : Play {
-	static PlayerHuman Player { get { return PlayerHuman.Instance; } }
-
 	public BattleRulesTests() {
 		Conquest();
 	}

@@ -5,8 +5,6 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 public class ConquestTests : Play {
-	static PlayerHuman Player { get { return PlayerHuman.Instance; } }
-
 	// The player's trigger comes over what lies at x.
 	static void Reach(float x) {
 		Player.transform.position = new Vector3(x, 0, 0);

@@ -6,8 +6,6 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 public class GameTests : Play {
-	static PlayerHuman Player { get { return PlayerHuman.Instance; } }
-
 	static T Find<T>(Func<T, bool> match) where T : Object {
 		return Object.FindObjectsOfType<T>().FirstOrDefault(match);
 	}

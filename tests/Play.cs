@@ -7,6 +7,8 @@ public class Play : Saved {
 		Host.Start();
 	}
 
+	protected static PlayerHuman Player { get { return PlayerHuman.Instance; } }
+
 	// From the splash to the Game scene, by the main menu's Play button.
 	protected static string Conquest() {
 		return Run("wait 5.1", "click Play", "wait 0.1");

@@ -29,9 +29,7 @@ namespace UnityEngine {
 						((MonoBehaviour)b).StartCoroutine(routine);
 				}
 			}
-			foreach (Behaviour b in behaviours.ToArray())
-				if (b.Live && b.started)
-					Call(b, "Update");
+			CallStarted("Update");
 			Tick(false);
 			Physics.Step();
 			Tick(true);
@@ -47,10 +45,15 @@ namespace UnityEngine {
 		// Host: the labels the scripts' OnGUI draws now.
 		public static List<string> DrawGUI() {
 			GUI.labels.Clear();
+			CallStarted("OnGUI");
+			return GUI.labels;
+		}
+
+		// A message to every enabled, started behaviour of an active object, in creation order.
+		static void CallStarted(string message) {
 			foreach (Behaviour b in behaviours.ToArray())
 				if (b.Live && b.started)
-					Call(b, "OnGUI");
-			return GUI.labels;
+					Call(b, message);
 		}
 
 		static void LoadLevel() {
