@@ -75,6 +75,24 @@ public class BattleRulesTests : Play {
 	}
 
 	[Fact]
+	public void AHitUnitTakesUpItsBattleOnceWhenItsLastKnockbackEnds() {
+		Unit knight = SpawnKnight();
+		PlayerAI.Instance.resources = 10;
+		PlayerAI.Instance.UnitSpawn(PlayerAI.Instance.units[0], PlayerAI.Instance.spawns[0]);
+		Unit attacker = PlayerAI.Instance.army.Last();
+		Vector3 before = knight.transform.position;
+		knight.GetComponent<Health>().Damage(Hit(10, attacker, knockback: 2, stuntime: 0.5f));
+		Run("wait 0.3");
+		knight.GetComponent<Health>().Damage(Hit(10, attacker, knockback: 2));
+		Run("wait 0.9");
+		Assert.InRange(knight.transform.position.z - before.z, -0.1f, 0.1f);
+		Run("wait 0.5");
+		before = knight.transform.position;
+		Run("wait 1");
+		Assert.InRange(Vector3.Distance(before, knight.transform.position), 1, knight.runSpeed + 0.1f);
+	}
+
+	[Fact]
 	public void ASpawnIsRefusedWhileResourcesAreShortTheArmyIsFullOrTheLaneCoolsDown() {
 		Player.resources = 4;
 		Run("key Alpha1");

@@ -34,6 +34,7 @@ public class Unit : MonoBehaviour
 	private GameObject combatTarget;
 	private Vector3 startForward = Vector3.forward;
 	private float stuntime;
+	private int knockbacks;
 
 	private List<Weapon> weapons = new List<Weapon>();
 
@@ -236,6 +237,7 @@ public class Unit : MonoBehaviour
 	public void Flee()
 	{
 		StopAllCoroutines();
+		knockbacks = 0;
 		StartCoroutine(LookForEnemies());
 		StartCoroutine(DoFlee());
 	}
@@ -420,6 +422,7 @@ public class Unit : MonoBehaviour
 			yield break;
 
 		StopCoroutines();
+		knockbacks++;
 
 		float knockbackTime = 1;
 
@@ -434,7 +437,8 @@ public class Unit : MonoBehaviour
 			yield return null;
 		}
 
-		if (stuntime <= 0)
+		knockbacks--;
+		if (stuntime <= 0 && knockbacks == 0)
 			StartCoroutines();
 	}
 
@@ -452,7 +456,8 @@ public class Unit : MonoBehaviour
 			yield return null;
 		}
 
-		StartCoroutines();
+		if (knockbacks == 0)
+			StartCoroutines();
 	}
 
 	void OnDestroy()
