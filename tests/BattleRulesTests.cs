@@ -14,6 +14,12 @@ public class BattleRulesTests : Play {
 		return Player.army.Last();
 	}
 
+	static Unit SpawnGoblin() {
+		PlayerAI.Instance.resources = 10;
+		PlayerAI.Instance.UnitSpawn(PlayerAI.Instance.units[0], PlayerAI.Instance.spawns[0]);
+		return PlayerAI.Instance.army.Last();
+	}
+
 	static Health.DamageInfo Hit(float damage, Unit attacker = null, float knockback = 0, float stuntime = 0, float damagePerSecond = 0, float damageDuration = 0) {
 		return new Health.DamageInfo(damage, attacker, Vector3.zero, Vector3.forward, Vector3.right, knockback, stuntime, damagePerSecond, damageDuration);
 	}
@@ -58,10 +64,7 @@ public class BattleRulesTests : Play {
 	[Fact]
 	public void KnockbackPushesAndStunHoldsTheHitUnitWhichTurnsOnItsAttacker() {
 		Unit knight = SpawnKnight();
-		Unit goblin = PlayerAI.Instance.units[0];
-		PlayerAI.Instance.resources = 10;
-		PlayerAI.Instance.UnitSpawn(goblin, PlayerAI.Instance.spawns[0]);
-		Unit attacker = PlayerAI.Instance.army.Last();
+		Unit attacker = SpawnGoblin();
 		Vector3 before = knight.transform.position;
 		knight.GetComponent<Health>().Damage(Hit(10, attacker, knockback: 3, stuntime: 1.5f));
 		Assert.Equal(attacker.gameObject, knight.CombatTarget);
@@ -77,9 +80,7 @@ public class BattleRulesTests : Play {
 	[Fact]
 	public void AHitUnitTakesUpItsBattleOnceWhenItsLastKnockbackEnds() {
 		Unit knight = SpawnKnight();
-		PlayerAI.Instance.resources = 10;
-		PlayerAI.Instance.UnitSpawn(PlayerAI.Instance.units[0], PlayerAI.Instance.spawns[0]);
-		Unit attacker = PlayerAI.Instance.army.Last();
+		Unit attacker = SpawnGoblin();
 		Vector3 before = knight.transform.position;
 		knight.GetComponent<Health>().Damage(Hit(10, attacker, knockback: 2, stuntime: 0.5f));
 		Run("wait 0.3");
