@@ -140,7 +140,7 @@ public class Health : MonoBehaviour {
 
 	void UpdateHealthSlider() {
 		if (healthSlider) {
-			float healthRatio = health/(float)healthMax;
+			float healthRatio = health/healthMax;
 			healthSlider.value = healthRatio;
 
 			if (healthRatio == 1) {
