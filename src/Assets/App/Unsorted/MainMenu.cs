@@ -27,8 +27,8 @@ public class MainMenu : MonoBehaviour {
 		if (upgradesDot)
 		{
 			Upgrade[] upgrades = FindObjectsOfType<Upgrade> ();
-			Upgrade uu = Array.Find (upgrades, u => u.CanPurchase ());
-			upgradesDot.SetActive (uu != null);
+			Upgrade purchasable = Array.Find (upgrades, u => u.CanPurchase ());
+			upgradesDot.SetActive (purchasable != null);
 		}
 	}
 
