@@ -3,12 +3,10 @@ using UnityEngine;
 public class Orientation : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
-		bool autorotate = true;
-		Screen.autorotateToLandscapeRight = autorotate;
-		Screen.autorotateToLandscapeLeft = autorotate;
-		autorotate = false;
-		Screen.autorotateToPortraitUpsideDown = autorotate;
-		Screen.autorotateToPortrait = autorotate;
+		Screen.autorotateToLandscapeRight = true;
+		Screen.autorotateToLandscapeLeft = true;
+		Screen.autorotateToPortraitUpsideDown = false;
+		Screen.autorotateToPortrait = false;
 	}
 	
 	// Update is called once per frame
