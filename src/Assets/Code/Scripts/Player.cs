@@ -177,9 +177,8 @@ public class Player : MonoBehaviour {
 	}
 
 	public void AddUnitsForPosition() {
-		List<Unit> units = Unit.units;
-		for (int i = 0; i < units.Count; ++i) {
-			Unit otherUnit = units[i];
+		for (int i = 0; i < Unit.units.Count; ++i) {
+			Unit otherUnit = Unit.units[i];
 			if (otherUnit.gameObject.tag == gameObject.tag) {
 				if ((!(otherUnit as UnitDummy) && !army.Contains(otherUnit)) ||
 					((otherUnit as UnitDummy) && !this.units.Find(u => u.name == otherUnit.name))) {
