@@ -58,7 +58,7 @@ public abstract class Upgrade : MonoBehaviour
 	{
 		if (PlayerData.Instance.gold >= Gold)
 		{
-			int price = Gold;
+			int cost = Gold;
 			PlayerData.Instance.gold -= Gold;
 			MasterAudio.PlaySoundAndForget("Coins Use");
 
@@ -71,7 +71,7 @@ public abstract class Upgrade : MonoBehaviour
 			PlayerData.Instance.upgradeLevels[name] = level;
 			PlayerData.Instance.Save();
 
-			Analytics.Instance.CustomEvent("onPurchaseUpgrade",  new Dictionary<string, object>() { { "upgrade", name }, { "level", level }, {"cost",price}, { "gold", PlayerData.Instance.gold }});
+			Analytics.Instance.CustomEvent("onPurchaseUpgrade",  new Dictionary<string, object>() { { "upgrade", name }, { "level", level }, {"cost",cost}, { "gold", PlayerData.Instance.gold }});
 
 			if (this.price)
 			{
