@@ -129,6 +129,8 @@ public class GuiManager : MonoBehaviour {
 			if (playerCastle) {
 				if (PlayerHuman.Instance.king)
 					playerCastle.text = "KING: " + PlayerHuman.Instance.king.GetComponent<Health> ().CurrentHealth.ToString ("0") + "/" + PlayerHuman.Instance.king.GetComponent<Health> ().healthMax.ToString ("0");
+				else
+					playerCastle.text = string.Empty;
 				if (PlayerHuman.Instance.enemiesDamageCastle)
 					playerCastle.text += " CASTLE: " + PlayerHuman.Instance.castleHealth + "/" + PlayerData.Instance.castleHealth;
 			}
