@@ -146,7 +146,7 @@ public class PlayerHuman : Player {
 				Spell.Cast(hitInfo.point);
 				Spell = null;
 			}
-			else {
+			else if (!EventSystem.current.IsPointerOverGameObject()) {
 				Clickable clickable = hitInfo.collider.GetComponent<Clickable>();
 				if (clickable) {
 					clickable.OnClick();
