@@ -69,6 +69,10 @@ public class GameTests : Play {
 		Run("wait 5", "click Lane 1");
 		Assert.Equal(3, Player.army.Count);
 		Assert.Equal(Player.spawns[0].transform.position.z, Player.army.Last().transform.position.z, 2);
+		Player.armyMax++;
+		Player.spawns[0].randomOffset = new Vector3(0, 0, 0.25f);
+		Run("wait 5", "click Lane 1");
+		Assert.InRange(Player.army.Last().transform.position.z - Player.spawns[0].transform.position.z, -0.25f, 0.25f);
 	}
 
 	[Fact]

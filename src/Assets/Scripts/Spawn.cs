@@ -21,7 +21,7 @@ public class Spawn : Cooldown {
 
         Vector3 spawnPosition = transform.position;
         if (randomOffset != Vector3.zero) {
-            spawnPosition += new Vector3(randomOffset.x * Random.Range(-1.0f, 1.0f), randomOffset.y * Random.Range(-1.0f, 1.0f), randomOffset.z * Random.Range(-1.0f, 1.0f)).normalized;
+            spawnPosition += new Vector3(randomOffset.x * Random.Range(-1.0f, 1.0f), randomOffset.y * Random.Range(-1.0f, 1.0f), randomOffset.z * Random.Range(-1.0f, 1.0f));
         }
 
         GameObject newObject = Instantiate(prefab, spawnPosition, transform.rotation) as GameObject;
