@@ -57,7 +57,7 @@ public static class Host {
 			default:
 				return "commands: wait S, key K, click NAME [N], type NAME TEXT, tap X Z, show, quit\n";
 			}
-		} catch (Exception) {
+		} catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e.GetType() == typeof(ArgumentException)) {
 			return "can't read: " + line + "\n";
 		}
 		Engine.Frame();
