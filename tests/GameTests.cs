@@ -50,7 +50,7 @@ public class GameTests : Play {
 		Assert.Contains("RESOURCES: 0/10 (1.00) (5)", screen);
 		Assert.Contains("ARMY: 1/5", screen);
 		Assert.Contains("GOLD: 20 (0) (0 g/s)", screen);
-		UnityEngine.Object.Destroy(Player.king);
+		Object.Destroy(Player.king);
 		Assert.Contains("KingCastle:  CASTLE: 10/10\n", Run("wait 1", "show"));
 	}
 
